@@ -1,0 +1,16 @@
+namespace DalraVo.Currency
+{
+    /// <summary>
+    /// Star balance, saved under "Currency_Star".
+    /// </summary>
+    public class StarCurrency : Currency
+    {
+        private const string CURRENCY_NAME = "Star";
+        private const string CURRENCY_ID = "Star";
+
+        public StarCurrency()
+        {
+            Init(CURRENCY_NAME, CURRENCY_ID);
+        }
+    }
+}
