@@ -260,7 +260,7 @@ public class GameScreen : UIScreen
         MidGroupContainer.alpha = 0;
         topRight.GetComponent<CanvasGroup>().alpha = 0;
         topLeft.GetComponent<CanvasGroup>().alpha = 0;
-        NotificationScreen.Instance.gameObject.GetComponent<CanvasGroup>().alpha = 0;
+        NotificationSystem.Instance.gameObject.GetComponent<CanvasGroup>().alpha = 0;
         takeScreenshot.enabled = false;
         takeScreenshot.gameObject.SetActive(false);
         yield return StartCoroutine(CaptureScreenshot.instance.TakeScreenshotCoroutine());
@@ -268,7 +268,7 @@ public class GameScreen : UIScreen
         MidGroupContainer.alpha = 1;
         topRight.GetComponent<CanvasGroup>().alpha = 1;
         topLeft.GetComponent<CanvasGroup>().alpha = 1;
-        NotificationScreen.Instance.gameObject.GetComponent<CanvasGroup>().alpha = 1;
+        NotificationSystem.Instance.gameObject.GetComponent<CanvasGroup>().alpha = 1;
         takeScreenshot.gameObject.SetActive(true);
         screenshotAnim.Play("TakeScreenshot", 0, 0f);
         screenshotImage.texture = CaptureScreenshot.instance.ScreenshotTexture;

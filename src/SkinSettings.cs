@@ -42,7 +42,8 @@ public class SkinSettings : ScriptableObject
     {
         get
         {
-            return true;
+            // Only condition skins are locked; the others count as opened from the start.
+            return skinType != SkinType.Condition || PlayerPrefs.GetInt(openedTag, 0) == 1;
         }
     }
 

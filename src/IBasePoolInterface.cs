@@ -1,0 +1,5 @@
+public interface IBasePoolInterface<T>
+{
+    T GetItem();
+    void ReturnItem(T item);
+}

@@ -1,0 +1,39 @@
+public enum SkinType
+{
+    Condition,
+    Multiple
+}
+
+public enum SkinCondition
+{
+    Kill,
+    Survive,
+    TotalKill,
+    ComeBackTomorrow,
+    DailyPlay,
+    WatchAd,
+    ReviveXTimes,
+    PlayXTimes,
+    TotalVictory,
+    FirstVictory,
+    VictoryTime,
+    EasterEgg,
+    EasterGoldenEgg,
+    PlayEasterXTimes,
+    PlayHalloweenXTimes,
+    HalloweenCandy,
+    TotalKillAtHalloween,
+    TotalZombieKill,
+    PlayWinterXTimes,
+    TotalKillAtWinter,
+    TotalYetiCatch,
+    TotalVictoryAtWinter,
+    SeasonSkinCount
+}
+
+public enum SkinPlatform
+{
+    All,
+    Mobile,
+    WebGL
+}
