@@ -13,10 +13,7 @@ public class RemoteSettingsUtility : MonoBehaviour
     private void Awake()
     {
         instance = this;
-
-        // An absent key reads as empty; the config then keeps its current values.
-        string data = RemoteSettings.GetString(GeneralConfig.ConfigKey);
-        if (!string.IsNullOrEmpty(data))
-            GeneralConfig.LoadGameConfig(data);
+        // A missing or unreadable value leaves the config as it is (LoadGameConfig logs why).
+        GeneralConfig.LoadGameConfig(RemoteSettings.GetString(GeneralConfig.ConfigKey));
     }
 }

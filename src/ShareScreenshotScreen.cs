@@ -14,7 +14,7 @@ public class ShareScreenshotScreen : UIScreen
     {
         shareButton.onClick.AddListener(() =>
         {
-            TransportLayer.ShareMediaManager.ShareOnInstagram("Hey! Check out my game on #mobgio! ", Utils.StorePageURL, CaptureScreenshot.instance.ScreenshotTexture, InstagramShareType.CHOOSER);
+            TransportLayer.ShareMediaManager.ShareOnInstagram("Hey! Check out my last match! ", Utils.StorePageURL, CaptureScreenshot.instance.ScreenshotTexture, InstagramShareType.CHOOSER);
         });
         closeButton.onClick.AddListener(() =>
         {

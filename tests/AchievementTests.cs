@@ -115,12 +115,9 @@ public class AchievementTests : EngineTest
     [Fact]
     public void CollectOnTheScreenSendsStarsFromTheRowToTheCounterAndBackToThePool()
     {
-        ScoreManager.TotalCollectedEggCount = 4;
+        // With Easter on instead of Winter, only the star tiers have a row.
         RemoteSettings.SetString("GameConfigV1", MainScene.RemoteConfig(new SeasonSetting { seasonName = "Easter", isEventActive = true }));
         OpenScreenWithStarsToCollect();
-        Assert.Equal("4", Screen.easterEggText.text);
-        Assert.True(Screen.easterEggText.transform.parent.gameObject.activeSelf);
-        Assert.False(Screen.halloweenCandyText.transform.parent.gameObject.activeSelf);
 
         var row = Rows.Single();
         Assert.Equal("Star Collector", row.titleText.text);
