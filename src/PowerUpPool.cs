@@ -1,19 +1,16 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Power-ups of the current match: ResetPool parks them all, SpreadOnMap puts every parked one at a
 /// free random spot with a random type.
 /// </summary>
-public class PowerUpPool : Pool<PowerUp>
+public class PowerUpPool : TrackedPool<PowerUp>
 {
     private static PowerUpPool instance;
     public static PowerUpPool Instance => instance;
 
     public int poolSize = 10;
     public float radius = 3f;
-
-    private readonly List<PowerUp> givenItems = new List<PowerUp>();
 
     private void Awake()
     {
@@ -22,24 +19,9 @@ public class PowerUpPool : Pool<PowerUp>
         Warm(poolSize);
     }
 
-    public override PowerUp GetItem()
-    {
-        PowerUp item = base.GetItem();
-        if (item != null)
-            givenItems.Add(item);
-        return item;
-    }
-
-    public override void ReturnItem(PowerUp item)
-    {
-        if (givenItems.Remove(item))
-            base.ReturnItem(item);
-    }
-
     public void ResetPool()
     {
-        for (int i = givenItems.Count - 1; i >= 0; i--)
-            ReturnItem(givenItems[i]);
+        ReturnAll();
     }
 
     /// <summary>
