@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Jitters its object around its resting local position while isShaking is set. Put it on a child
-/// of the moving camera rig so the two do not fight over one transform.
+/// Holds the camera's shaking flag, which the game screen clears when a match starts.
 /// </summary>
 public class CameraShake : MonoBehaviour
 {
@@ -10,24 +9,9 @@ public class CameraShake : MonoBehaviour
     public static CameraShake Instance => instance;
 
     public bool isShaking;
-    public float magnitude = 0.3f;
-    private Vector3 restPosition;
 
     private void Awake()
     {
         instance = this;
-        restPosition = transform.localPosition;
-    }
-
-    private void Update()
-    {
-        if (isShaking)
-        {
-            transform.localPosition = restPosition + (Vector3)(Random.insideUnitCircle * magnitude);
-        }
-        else if (transform.localPosition != restPosition)
-        {
-            transform.localPosition = restPosition;
-        }
     }
 }

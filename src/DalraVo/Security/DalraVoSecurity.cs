@@ -27,11 +27,12 @@ namespace DalraVo.Security
             {
                 aes.Key = aesKey;
                 aes.GenerateIV();
-                byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV);
+                byte[] plain = Encoding.UTF8.GetBytes(text);
+                byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
                 byte[] output = new byte[IV_SIZE + cipher.Length + MAC_SIZE];
                 Buffer.BlockCopy(aes.IV, 0, output, 0, IV_SIZE);
                 Buffer.BlockCopy(cipher, 0, output, IV_SIZE, cipher.Length);
-                byte[] mac = HMACSHA256.HashData(macKey, new ReadOnlySpan<byte>(output, 0, IV_SIZE + cipher.Length));
+                byte[] mac = new HMACSHA256(macKey).ComputeHash(output, 0, IV_SIZE + cipher.Length);
                 Buffer.BlockCopy(mac, 0, output, IV_SIZE + cipher.Length, MAC_SIZE);
                 return Convert.ToBase64String(output);
             }
@@ -48,16 +49,23 @@ namespace DalraVo.Security
 
             byte[] aesKey, macKey;
             DeriveKeys(key, out aesKey, out macKey);
-            byte[] mac = HMACSHA256.HashData(macKey, new ReadOnlySpan<byte>(input, 0, IV_SIZE + cipherLength));
-            if (!CryptographicOperations.FixedTimeEquals(mac, new ReadOnlySpan<byte>(input, IV_SIZE + cipherLength, MAC_SIZE)))
+            byte[] mac = new HMACSHA256(macKey).ComputeHash(input, 0, IV_SIZE + cipherLength);
+            int difference = 0;
+            for (int i = 0; i < MAC_SIZE; i++)
+            {
+                difference |= mac[i] ^ input[IV_SIZE + cipherLength + i];
+            }
+
+            if (difference != 0)
             {
                 throw new CryptographicException("Encrypted text does not match the key");
             }
 
             using (Aes aes = Aes.Create())
             {
-                aes.Key = aesKey;
-                byte[] plain = aes.DecryptCbc(new ReadOnlySpan<byte>(input, IV_SIZE, cipherLength), new ReadOnlySpan<byte>(input, 0, IV_SIZE));
+                byte[] iv = new byte[IV_SIZE];
+                Buffer.BlockCopy(input, 0, iv, 0, IV_SIZE);
+                byte[] plain = aes.CreateDecryptor(aesKey, iv).TransformFinalBlock(input, IV_SIZE, cipherLength);
                 return Encoding.UTF8.GetString(plain);
             }
         }
@@ -69,7 +77,7 @@ namespace DalraVo.Security
                 throw new ArgumentException("Security key is empty", "key");
             }
 
-            byte[] hash = SHA512.HashData(Encoding.UTF8.GetBytes(key));
+            byte[] hash = SHA512.Create().ComputeHash(Encoding.UTF8.GetBytes(key));
             aesKey = new byte[32];
             macKey = new byte[32];
             Buffer.BlockCopy(hash, 0, aesKey, 0, 32);
