@@ -178,6 +178,7 @@ public class GameScreen : UIScreen
     {
         easterEggCount.transform.parent.gameObject.SetActive(false);
         goldenEggCount.transform.parent.gameObject.SetActive(false);
+        halloweenCandy.transform.parent.gameObject.SetActive(false);
 
         if (GameManager.Instance.EventPlay)
         {

@@ -133,6 +133,11 @@ public class EventTests : EngineTest
         RunUntil(() => Current == UIScreenType.Game);
         var g = GameScreen.Instance;
         Assert.Equal(hud, Shown(g.easterEggCount, g.goldenEggCount, g.halloweenCandy));
+        EndMatch(2);
+        Tap("Container");
+        Tap("playButton");
+        RunUntil(() => Current == UIScreenType.Game);
+        Assert.Equal("", Shown(g.easterEggCount, g.goldenEggCount, g.halloweenCandy)); // a plain match after it shows none
         AssertNoErrors();
     }
 
