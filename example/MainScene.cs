@@ -28,7 +28,9 @@ public static class MainScene
         // Managers, in the order their Awakes read each other.
         var remote = Add<RemoteSettingsUtility>("RemoteSettingsUtility", root.transform);
         remote.GeneralConfig = ScriptableObject.CreateInstance<GeneralGameConfig>();
-        if (string.IsNullOrEmpty(RemoteSettings.GetString(remote.GeneralConfig.ConfigKey)))
+        remote.GeneralConfig.gameConfig.clownSeasonSettings.seasons = new SeasonSetting[0]; // as a saved asset holds it
+        // No value given by the host or test: the remote service holds an active Winter season.
+        if (RemoteSettings.GetString(remote.GeneralConfig.ConfigKey, null) == null)
             RemoteSettings.SetString(remote.GeneralConfig.ConfigKey, RemoteConfig(new SeasonSetting { seasonName = "Winter", isEventActive = true }));
 
         var events = Add<ClownEvents>("ClownEvents", root.transform);

@@ -8,14 +8,14 @@ using Xunit;
 // The engine stand-in's state is global: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts as a fresh install of the app: no objects, no PlayerPrefs, no remote value, no service records.
+// Each test starts as a fresh install of the app: no objects, no PlayerPrefs, no remote value given, no service records.
 public abstract class EngineTest : IDisposable
 {
     protected EngineTest()
     {
         Engine.UnloadAll();
         PlayerPrefs.DeleteAll();
-        RemoteSettings.SetString("GameConfigV1", "");
+        RemoteSettings.SetString("GameConfigV1", null);
         UnityWebRequest.HostRedirects.Clear();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         AdUtilities.RewardedAdUnitId = string.Empty;

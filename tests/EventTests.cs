@@ -166,5 +166,10 @@ public class EventTests : EngineTest
         Assert.Same(before, config.gameConfig);
         Assert.Equal("Winter", before.clownSeasonSettings.seasons.Single().seasonName);
         Assert.Contains(Debug.Logs, l => l.StartsWith("GeneralGameConfig " + error));
+        RemoteSettings.SetString("GameConfigV1", DalraVoSecurity.EncryptStringAES(json, key ?? Key));
+        Scene();
+        Assert.Equal(UIScreenType.First, UIScreenController.Instance.CurrentScreenType);
+        Assert.Equal("Classic", ActiveEvent.EventName);
+        AssertNoErrors();
     }
 }
