@@ -162,13 +162,14 @@ public class EventTests : EngineTest
         var config = ScriptableObject.CreateInstance<GeneralGameConfig>();
         config.LoadGameConfig(MainScene.RemoteConfig(Season("Winter", true)));
         var before = config.gameConfig;
-        config.LoadGameConfig(DalraVoSecurity.EncryptStringAES(json, key ?? Key));
+        string value = DalraVoSecurity.EncryptStringAES(json, key ?? Key);
+        config.LoadGameConfig(value);
         Assert.Same(before, config.gameConfig);
         Assert.Equal("Winter", before.clownSeasonSettings.seasons.Single().seasonName);
         Assert.Contains(Debug.Logs, l => l.StartsWith("GeneralGameConfig " + error));
-        RemoteSettings.SetString("GameConfigV1", DalraVoSecurity.EncryptStringAES(json, key ?? Key));
+        RemoteSettings.SetString("GameConfigV1", value);
         Scene();
-        Assert.Equal(UIScreenType.First, UIScreenController.Instance.CurrentScreenType);
+        Assert.Equal(UIScreenType.First, Current);
         Assert.Equal("Classic", ActiveEvent.EventName);
         AssertNoErrors();
     }
