@@ -18,6 +18,7 @@ public abstract class EngineTest : IDisposable
         RemoteSettings.SetString("GameConfigV1", null);
         UnityWebRequest.HostRedirects.Clear();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Application.platform = RuntimePlatform.Android;
         AdUtilities.RewardedAdUnitId = string.Empty;
         TransportLayer.AdManager.Clear();
         TransportLayer.AnalyticManager.Clear();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using DalraVo.Security;
 using DalraVo.TransportLayer;
 using DalraVo.TransportLayer.Production;
@@ -154,10 +153,8 @@ public class TransportTests : EngineTest
         Assert.Equal(NoAdsBackwardCompatibility.NoAdsStatus.None, noAds.GetNoAdsStatus());
     }
 
-    // headers is a static Initialize adds to first: cleared as a fresh process has it.
     static CrossPromotionManager Cross(string key = Key, string secret = Secret)
     {
-        ((Dictionary<string, string>)typeof(CrossPromotionManager).GetField("headers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         var cross = new CrossPromotionManager();
         cross.Initialize(Host(), new CrossPromotionConfig { API_KEY = key, API_SECRET = secret, BUILD = "7" });
         return cross;
@@ -210,6 +207,7 @@ public class TransportTests : EngineTest
         cross.RequestAd(1);
         RunUntil(() => loads == 1);
         Assert.True(PlayerPrefs.HasKey("campaign-1-campaign-1-1"));
+        Cross(); // a second instance initializes the shared state again
         cross.RequestAd(2);
         RunUntil(() => loads == 2);
         Assert.Equal((2, 1), (server.AdRequests.Count, server.ImageDownloads));
@@ -224,9 +222,11 @@ public class TransportTests : EngineTest
         using var server = Server();
         server.Fill = fill;
         var cross = Cross(key);
+        int failed = 0;
+        cross.OnCrossPromotionFailed += () => failed++;
         cross.RequestAd(1);
-        RunUntil(() => server.AdRequests.Count + server.RefusedRequests == 1);
-        Engine.Run(0.5f);
+        RunUntil(() => failed == 1);
+        Assert.Equal(1, server.AdRequests.Count + server.RefusedRequests);
         Assert.False(cross.IsAdLoaded());
         Assert.Null(cross.GetAdTexture());
         cross.ShowStorePage(1);
@@ -234,6 +234,17 @@ public class TransportTests : EngineTest
         Assert.Empty(server.Clicks);
         Assert.Empty(NativeStore.OpenedUrls);
         Assert.Equal(0, server.ImageDownloads);
+    }
+
+    [Fact]
+    public void AdRequestGoesOnWhereThePlatformHasNoAdvertisingId()
+    {
+        using var server = Server();
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        var cross = Cross();
+        cross.RequestAd(1);
+        RunUntil(cross.IsAdLoaded);
+        Assert.Equal("", server.AdRequests[0].meta.advertising_id);
     }
 
     static IAPServerValidationResult? Validate(ReceiptValidationServer server, string key, string receipt)

@@ -46,9 +46,12 @@ namespace UnityEngine
             }
         }
 
-        // Calls back at once with the device id, tracking enabled and no error.
+        // Calls back at once with the device id, tracking enabled and no error; a platform without advertising ids
+        // (neither Android nor iOS) returns false and never calls back.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
+            if (platform != RuntimePlatform.Android && platform != RuntimePlatform.IPhonePlayer)
+                return false;
             delegateMethod(SystemInfo.deviceUniqueIdentifier, true, string.Empty);
             return true;
         }

@@ -82,9 +82,8 @@ namespace DalraVo.TransportLayer.Production
             this.container = container;
 
             advertisingId = null;
-            // headers is static, so a second Initialize call adds the same key again and
-            // Dictionary.Add throws.
-            headers.Add("Content-Type", "application/json");
+            // headers is static and shared by every instance, so the value is set, not added.
+            headers["Content-Type"] = "application/json";
 
             runtimePlatform = Application.platform.ToString();
             // This overwrites the real platform, so the platform string sent is always "Android".
@@ -140,8 +139,9 @@ namespace DalraVo.TransportLayer.Production
             );
 
             // Requests made before this callback runs wait in AdRequester until advertisingId is
-            // set.
-            Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback);
+            // set. A platform without advertising ids never calls back, so the id is left empty.
+            if (!Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback))
+                HandleAdvertisingIdentifierCallback(null, false, string.Empty);
         }
 
 
@@ -218,7 +218,6 @@ namespace DalraVo.TransportLayer.Production
             Log("Start cross ad fetch");
             if (advertisingId == null)
             {
-                // Without a timeout this waits forever if the advertising-id callback never fires.
                 yield return new WaitUntil(() => advertisingId != null);
             }
 
@@ -292,7 +291,7 @@ namespace DalraVo.TransportLayer.Production
                         {
                             // Waits for the image so result is set before this coroutine ends. A
                             // null texture leaves result null.
-                            yield return container.StartCoroutine(DownloadImageOrLoadFromCache(
+                            yield return imageLoader = container.StartCoroutine(DownloadImageOrLoadFromCache(
                                 fillResponse.campaign.image_url, fillResponse.campaign.id,
                                 fillResponse.campaign.version, texture =>
                                 {
@@ -337,6 +336,11 @@ namespace DalraVo.TransportLayer.Production
                     SetResponse(request.responseCode.ToString(), request.downloadHandler.text);
                 }
             }
+
+            request.Dispose();
+            // No fill, an error reply or an image that did not load: listeners hear of the failure.
+            if (result == null)
+                CrossPromotionResult();
         }
 
         /// <summary>
@@ -405,6 +409,8 @@ namespace DalraVo.TransportLayer.Production
                         Debug.LogFormat("cross - request texture error - {0}", textureRequest.error);
                         callback(null);
                     }
+
+                    textureRequest.Dispose();
                 }
                 else
                 {
@@ -486,6 +492,7 @@ namespace DalraVo.TransportLayer.Production
                         }
                     }
 
+                    request.Dispose();
                     Log(string.Format("Ad Url -> <color=cyan>cross-app-url : {0}</color>", url));
                     // The store opens whatever the click-report reply was, after the report
                     // finishes or times out.
