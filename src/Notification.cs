@@ -18,4 +18,9 @@ public class Notification
     public string _messageStatic;
     public string _messageDynamic;
     public int _fontSize;
+
+    public Notification Copy()
+    {
+        return (Notification)MemberwiseClone();
+    }
 }

@@ -64,16 +64,14 @@ public class NotificationSystem : MonoBehaviour
 
     private Notification GetNotification(NotificationType _type)
     {
-        // Single throws unless exactly one entry in Notifications has this type.
-        return Notifications.Where(n => n._type == _type).Single();
+        // Single throws unless exactly one entry in Notifications has this type. Each push gets its
+        // own copy, so the entry keeps its defaults and queued pushes keep their own values.
+        return Notifications.Where(n => n._type == _type).Single().Copy();
     }
 
     public void PushNotification(NotificationType _type)
     {
         gameObject.SetActive(true);
-        // The returned entry is the shared list object, not a copy, so these writes change it for
-        // every later push of the same type; two queued pushes of one type both show the last
-        // values written.
         Notification result = GetNotification(_type);
         // Overloads without an icon use 25 and those with one use 30.
         result._fontSize = 25;

@@ -116,13 +116,16 @@ public class MapTests : EngineTest
         RunUntil(() => !n.gameObject.activeSelf, 2);
         Assert.False(n.NotificationAnimController.GetBool("isPlaying"));
 
-        // The entries are shared: a push changes only what its overload sets.
+        // Each push is its own copy of the entry: queued pushes of one type keep their values, and the entry its defaults.
+        n.PushNotification(NotificationType.Kill, "Ann");
         n.PushNotification(NotificationType.Kill);
         n.PushNotification(NotificationType.Achievement, "Silver");
         Engine.Frame();
-        Assert.Equal("skull|You eliminated|Bob|25", Shown());
+        Assert.Equal("killIcon|You eliminated|Ann|25", Shown());
         Engine.Run(1.6f);
-        Assert.Equal("gold|Unlocked!|Silver|25", Shown());
+        Assert.Equal("killIcon|You eliminated||25", Shown());
+        Engine.Run(1.6f);
+        Assert.Equal("achievementIcon|Achievement unlocked|Silver|25", Shown());
         RunUntil(() => !n.gameObject.activeSelf, 2);
     }
 
