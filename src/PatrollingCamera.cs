@@ -53,9 +53,10 @@ public class PatrollingCamera : MonoBehaviour
             }
 
             // Stops only once the area is at most 10 and the camera sits exactly on finalPos, or
-            // when interrupt is set; interrupt is not cleared here.
+            // when interrupt is set; interrupt is cleared so a later StartCamPatrol can resume.
             if ((GameManager.Instance.CurrentLivingAreaSize <= 10f && transform.position == finalPos) || interrupt)
             {
+                interrupt = false;
                 isPatrolling = false;
             }
         }

@@ -180,5 +180,8 @@ public class MapTests : EngineTest
         Engine.Frame();
         Assert.False(cam.isPatrolling);
         Assert.NotEqual(centre, cam.transform.position);
+        cam.StartCamPatrol();
+        Engine.Run(1);
+        Assert.True(cam.isPatrolling);
     }
 }
