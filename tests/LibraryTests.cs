@@ -100,6 +100,11 @@ public class LibraryTests : EngineTest
         Assert.True(dialog.gameObject.activeSelf);
         Tap("closeButton");
         Assert.False(dialog.gameObject.activeSelf);
+        dialog.AddOnPositiveListener(() => taps++);
+        dialog.Show();
+        Tap("positiveButton");
+        Assert.Equal(2, taps);
+        Tap("closeButton");
 
         dialog.SetAutoBlock(false);
         dialog.SetAutoBlock(true);

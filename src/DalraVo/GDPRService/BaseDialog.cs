@@ -233,22 +233,22 @@ namespace DalraVo.GDPRService
 
             isShown = false;
 
-            if (this.positiveButton != null && autoHide)
+            if (this.positiveButton != null)
             {
                 this.positiveButton.onClick.RemoveAllListeners();
-                this.positiveButton.onClick.AddListener(Hide);
+                if (autoHide) this.positiveButton.onClick.AddListener(Hide);
             }
 
-            if (this.negativeButton != null && autoHide)
+            if (this.negativeButton != null)
             {
                 this.negativeButton.onClick.RemoveAllListeners();
-                this.negativeButton.onClick.AddListener(Hide);
+                if (autoHide) this.negativeButton.onClick.AddListener(Hide);
             }
 
-            if (this.neutralButton != null && autoHide)
+            if (this.neutralButton != null)
             {
                 this.neutralButton.onClick.RemoveAllListeners();
-                this.neutralButton.onClick.AddListener(Hide);
+                if (autoHide) this.neutralButton.onClick.AddListener(Hide);
             }
 
             if (this.closeButton != null)
