@@ -185,13 +185,14 @@ public class AchievementScreen : UIScreen
     }
 
     /// <summary>
-    /// Shows the event counters only for the active seasonal event; both egg counters are hidden
-    /// first so a previous event's state does not linger.
+    /// Shows the event counters only for the active seasonal event; the egg and candy counters are
+    /// hidden first so a previous event's state does not linger.
     /// </summary>
     private void EasterEggIndicator()
     {
         easterEggText.transform.parent.gameObject.SetActive(false);
         goldenEggText.transform.parent.gameObject.SetActive(false);
+        halloweenCandyText.transform.parent.gameObject.SetActive(false);
 
         if(ClownEvents.Instance.CurrentEvent.isEnable)
         {

@@ -82,11 +82,11 @@ public class CongratsScreen : UIScreen
         {
             CaptureScreenshot.instance.TakeSkinShoot(currentIndex, () =>
             {
-                // If the capture yields no texture the button stays disabled.
+                // The button comes back whether or not the capture yields a texture, so a tap can retry.
+                instagramButton.enabled = true;
                 if (CaptureScreenshot.instance.SkinShotTexture != null)
                 {
                     TransportLayer.ShareMediaManager.ShareOnInstagram("Hey! Check out #mobgio. I've got a new skin! ", Utils.StorePageURL, CaptureScreenshot.instance.SkinShotTexture, InstagramShareType.CHOOSER);
-                    instagramButton.enabled = true;
 
                     AnalyticUtility.SendEvent(string.Format("UI_Button_UnlockedSkinPopup_Instagram_{0}", nameOfSkin));
                     AnalyticUtility.LogUI_ButtonEvent("UnlockedSkinPopup", "Instagram", nameOfSkin);

@@ -13,7 +13,7 @@ public class MapData
 }
 
 /// <summary>
-/// A group of props placed together. Radius is the clearance for the first half of the group; the
+/// A group of props placed together. Radius is the clearance for each of the group's objects; the
 /// flags pick the layers that placement keeps clear of.
 /// </summary>
 [Serializable]

@@ -196,28 +196,23 @@ public class MapGenerator : MonoBehaviour
             if (!mp.DisableAutoLocate)
             {
                 var tempTransform = MapObjectsList[data.MapType.ToString() + mp.ObjectName];
-                // Each list is placed in two halves: the first half runs alongside the second, and
-                // only the second is awaited before the next group starts. The first half may
-                // still be running when the next group begins.
-                StartCoroutine(LocateObjectsRoutine(tempTransform, 0, tempTransform.Count / 2, mp.Radius, 1 << (mp.Weapon ? GameLayers.Weapon.Value : 0) | 1 << (mp.Box ? GameLayers.Box.Value : 0) | 1 << (mp.Tree ? GameLayers.Tree.Value : 0) | 1 << (mp.Wall ? GameLayers.Wall.Value : 0)));
-                // The second half always uses radius 2 instead of mp.Radius. A false flag turns
-                // into 1 << 0, so layer 0 is always part of the mask.
-                yield return StartCoroutine(LocateObjectsRoutine(tempTransform, tempTransform.Count / 2, tempTransform.Count, 2, 1 << (mp.Weapon ? GameLayers.Weapon.Value : 0) | 1 << (mp.Box ? GameLayers.Box.Value : 0) | 1 << (mp.Tree ? GameLayers.Tree.Value : 0) | 1 << (mp.Wall ? GameLayers.Wall.Value : 0)));
+                // Each list is placed in two halves, each awaited before the next one starts.
+                yield return StartCoroutine(LocateObjectsRoutine(tempTransform, 0, tempTransform.Count / 2, mp.Radius, (mp.Weapon ? 1 << GameLayers.Weapon.Value : 0) | (mp.Box ? 1 << GameLayers.Box.Value : 0) | (mp.Tree ? 1 << GameLayers.Tree.Value : 0) | (mp.Wall ? 1 << GameLayers.Wall.Value : 0)));
+                yield return StartCoroutine(LocateObjectsRoutine(tempTransform, tempTransform.Count / 2, tempTransform.Count, mp.Radius, (mp.Weapon ? 1 << GameLayers.Weapon.Value : 0) | (mp.Box ? 1 << GameLayers.Box.Value : 0) | (mp.Tree ? 1 << GameLayers.Tree.Value : 0) | (mp.Wall ? 1 << GameLayers.Wall.Value : 0)));
             }
         }
 
         // Boxes keep 4 units clear of other boxes and walls.
-        StartCoroutine(LocateObjectsRoutine(boxList, 0, boxList.Count / 2, 4f, 1 << GameLayers.Box.Value | 1 << GameLayers.Wall.Value));
+        yield return StartCoroutine(LocateObjectsRoutine(boxList, 0, boxList.Count / 2, 4f, 1 << GameLayers.Box.Value | 1 << GameLayers.Wall.Value));
         yield return StartCoroutine(LocateObjectsRoutine(boxList, boxList.Count / 2, boxList.Count, 4f, 1 << GameLayers.Box.Value | 1 << GameLayers.Wall.Value));
 
         // Weapons keep 3 units clear of boxes, other weapons and walls.
-        StartCoroutine(LocateObjectsRoutine(idleWeaponList, 0, idleWeaponList.Count / 2, 3f, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Wall.Value));
+        yield return StartCoroutine(LocateObjectsRoutine(idleWeaponList, 0, idleWeaponList.Count / 2, 3f, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Wall.Value));
         yield return StartCoroutine(LocateObjectsRoutine(idleWeaponList, idleWeaponList.Count / 2, idleWeaponList.Count, 3f, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Wall.Value));
 
         PowerUpPool.Instance.SpreadOnMap();
         
-        // Runs only after the awaited halves finish; the unawaited first halves may still be
-        // placing objects.
+        // Runs only after every group is placed.
         if (OnComplete != null)
             OnComplete();
     }

@@ -123,9 +123,9 @@ public class SkinCollection : MonoBehaviour
 		// 1 opens after the first day change that DailyPlayCalculation records.
 		CheckItem(SkinCondition.ComeBackTomorrow, SkinStoreManager.ConsecutiveDailyPlay);
 		CheckItem(SkinCondition.DailyPlay, SkinStoreManager.ConsecutiveDailyPlay);
-		// The cast truncates here too, so 30.7 becomes 30 and can just meet a VictoryTime limit of
-		// 30.
-		CheckItem(SkinCondition.VictoryTime, (int)ScoreManager.BestVictoryTime);
+		// Rounded up, so 30.7 becomes 31 and does not meet a VictoryTime limit of 30 ("less than
+		// 30 seconds").
+		CheckItem(SkinCondition.VictoryTime, Mathf.CeilToInt(ScoreManager.BestVictoryTime));
 		CheckItem(SkinCondition.FirstVictory, ScoreManager.TotalVictories);
 		CheckItem(SkinCondition.TotalVictory, ScoreManager.TotalVictories);
 

@@ -14,8 +14,7 @@ public class MapTests : EngineTest
     static List<Transform> Pool(string key) => Children(Children(MapGenerator.Instance.transform).First(c => c.name == key));
 
     // The distance CreateMap keeps between two placed objects in whatever order they land (clearance radius + the
-    // collider's 1); 0 where it keeps none: trees ignore later boxes and weapons, and the unawaited first half of a
-    // group may still land after the next group.
+    // collider's 1); 0 where it keeps none: trees ignore later boxes and weapons.
     static float Gap(int a, int b)
     {
         int tree = GameLayers.Tree.Value, wall = GameLayers.Wall.Value, box = GameLayers.Box.Value;

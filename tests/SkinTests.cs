@@ -93,13 +93,13 @@ public class SkinTests : EngineTest
         Scene();
         var winter = AchievementSystem.Instance.AchievementDataStore.Achievements.Where(a => a.Type == AchievementType.CollectWinterSkin).ToArray();
         ScoreManager.BestKill = 2;
-        ScoreManager.BestVictoryTime = 121;
+        ScoreManager.BestVictoryTime = 120.5f;
         SkinCollection.Instance.CheckItems();
         Assert.False(Items[1].Opened || Items[2].Opened);
         Assert.Empty(SkinCollection.Instance.IndexList);
 
         ScoreManager.BestKill = 3;
-        ScoreManager.BestVictoryTime = 120.9f;
+        ScoreManager.BestVictoryTime = 119.9f;
         SkinCollection.Instance.CheckItems();
         Assert.True(Items[1].Opened && Items[2].Opened);
         Assert.Equal(0, ScoreManager.TotalSeasonSkinCount);
